@@ -26,6 +26,7 @@ namespace AppServerBridge
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
+            DateTime inicio = DateTime.UtcNow;
             try
             {
                 object aux = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -47,8 +48,11 @@ namespace AppServerBridge
                 else
                     return aux;
             }
-            catch (System.TimeoutException) //los errores de tiempo de espera (Falta a regla de negocio, no recibio resultado en el tiempo del binding)
+            catch (System.TimeoutException excepcion) //los errores de tiempo de espera (Falta a regla de negocio, no recibio resultado en el tiempo del binding)
             {
+                //Agotado el plazo, el servidor pudo haber aplicado el delta: no se reenvía
+                if (DateTime.UtcNow - inicio >= ((IClientChannel)com).OperationTimeout)
+                    throw new COMException(excepcion.GetType().FullName + Message);
                 InicializaServer();
                 object aux = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (aux == null)
@@ -457,6 +461,7 @@ namespace AppServerBridge
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
+            DateTime inicio = DateTime.UtcNow;
             try
             {
                 //Llamada al Webservice
@@ -479,8 +484,11 @@ namespace AppServerBridge
                 pDataOUT = data_out;
                 return retorno;
             }
-            catch (System.TimeoutException) //los errores de tiempo de espera (Falta a regla de negocio, no recibio resultado en el tiempo del binding)
+            catch (System.TimeoutException excepcion) //los errores de tiempo de espera (Falta a regla de negocio, no recibio resultado en el tiempo del binding)
             {
+                //Agotado el plazo, el servidor pudo haber ejecutado la sentencia: no se ejecuta de nuevo
+                if (DateTime.UtcNow - inicio >= ((IClientChannel)com).OperationTimeout)
+                    throw new COMException(excepcion.GetType().FullName + "  " + Message);
                 InicializaServer();
                 object[] data_in = (object[])pDataIN;
                 object[] data_out;

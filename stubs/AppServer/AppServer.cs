@@ -17,7 +17,7 @@ namespace AppServer
         public static ServiceHost Abrir(string direccion)
         {
             ServiceHost host = new ServiceHost(typeof(AppServerStandIn));
-            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.None), direccion);
+            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(), direccion);
             host.Open();
             return host;
         }

@@ -1,9 +1,12 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using AppServerBridge;
+using AppServerBridge.ServiceReference;
 using AppServer;
 using Xunit;
 
@@ -51,6 +54,45 @@ namespace AppServerBridge.Tests
             host = AppServerStandIn.Abrir(baseDir + "KAcHmafuWCF");
         }
 
+        // Hace la escritura y tarda en responder la primera de ellas, más que el plazo del cliente
+        public class ServidorLento : AppServerStandIn, IAppServerService
+        {
+            public static int escrituras;
+
+            public new object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+            {
+                object aux = base.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                Tardar();
+                return aux;
+            }
+
+            public new int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
+            {
+                int retorno = base.EjecutarSQL(pDataIN, out pDataOUT, out pStError);
+                Tardar();
+                return retorno;
+            }
+
+            private static void Tardar()
+            {
+                if (Interlocked.Increment(ref escrituras) == 1)
+                    Thread.Sleep(3000);
+            }
+        }
+
+        private AppServerClient IngresadoEnServidorLento()
+        {
+            host.Close();
+            host = new ServiceHost(typeof(ServidorLento));
+            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(), baseDir + "KAcHmafuWCF");
+            host.Open();
+            ServidorLento.escrituras = 0;
+            AppServerClient cliente = Ingresado();
+            object canal = typeof(AppServerClient).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cliente);
+            ((IContextChannel)canal).OperationTimeout = TimeSpan.FromSeconds(1);
+            return cliente;
+        }
+
         [Fact]
         public void ProgramLogin_DevuelveDatosOError()
         {
@@ -60,6 +102,14 @@ namespace AppServerBridge.Tests
             Assert.Equal(new object[] { "juan" }, (object[])datos);
             Assert.Equal(1, Cliente().ProgramLogin(new object[] { "" }, out datos, out error));
             Assert.Equal("Usuario no informado", error);
+
+            //Dirección base con un segmento de ruta sin barra final
+            host.Close();
+            host = AppServerStandIn.Abrir(baseDir + "Kactus/KAcHmafuWCF");
+            AppServerClient cliente = new AppServerClient();
+            cliente.Set_Appserver(baseDir + "Kactus", "KAcHmafuWCF");
+            Assert.Equal(0, cliente.ProgramLogin(new object[] { "juan" }, out datos, out error));
+            Assert.Equal(new object[] { "juan" }, (object[])datos);
         }
 
         [Fact]
@@ -90,6 +140,11 @@ namespace AppServerBridge.Tests
             object ownerData = null;
             Assert.Equal(DBNull.Value, Ingresado().AS_ApplyUpdates("dsp", "delta", 0, out errores, ref ownerData));
             Assert.Equal(0, errores);
+
+            //Sin respuesta a tiempo no se reenvía el delta
+            AppServerClient cliente = IngresadoEnServidorLento();
+            Assert.Throws<COMException>(() => cliente.AS_ApplyUpdates("dsp", "delta", 0, out errores, ref ownerData));
+            Assert.Equal(1, ServidorLento.escrituras);
         }
 
         [Fact]
@@ -158,6 +213,11 @@ namespace AppServerBridge.Tests
             Assert.Equal(2, Ingresado().EjecutarSQL(new object[] { "a", "b" }, out salida, out error));
             Assert.Equal(new object[] { "a,b", "juan@" }, (object[])salida);
             Assert.Equal("", error);
+
+            //Sin respuesta a tiempo no se ejecuta de nuevo
+            AppServerClient cliente = IngresadoEnServidorLento();
+            Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "a" }, out salida, out error));
+            Assert.Equal(1, ServidorLento.escrituras);
         }
 
         [Fact]

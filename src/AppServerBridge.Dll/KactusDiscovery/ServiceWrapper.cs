@@ -11,7 +11,7 @@ namespace KactusDiscovery
         public ServiceWrapper(string valueA, string valueB)
         {
             //El contrato pide sesión (SessionMode.Required): NetTcpBinding la da
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(new Uri(new Uri(valueA), valueB)));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(), new EndpointAddress(new Uri(new Uri(valueA.TrimEnd('/') + "/"), valueB)));
             Channel = factory.CreateChannel();
         }
     }
