@@ -21,8 +21,8 @@ namespace AppServerBridge
         private object g_data_out;
         private string g_Txterror;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
-        string g_valueA;
-        string g_valueB;
+        string g_direccion;
+        string g_servicio;
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -506,19 +506,18 @@ namespace AppServerBridge
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_direccion, g_servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStDireccion, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService> svw = new ServiceWrapper<IAppServerService>(valueA, valueB);
-            com = svw.Channel;
+            g_direccion = pStDireccion;
+            g_servicio = pStServicio;
+            com = new ServiceWrapper<IAppServerService>(pStDireccion, pStServicio).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)

@@ -6,7 +6,7 @@ namespace AppServerBridge
     [ComVisible(true), Guid("3331B85C-2E24-43DD-ABAD-E032AD4195D3")]
     public interface IAppServerClient
     {
-        void Set_Appserver(String valueA, string valueB);
+        void Set_Appserver(String pStDireccion, string pStServicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
 

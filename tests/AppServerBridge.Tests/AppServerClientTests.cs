@@ -15,16 +15,16 @@ namespace AppServerBridge.Tests
     // Cada prueba abre el stand-in del servidor en 127.0.0.1 y llega a él por el propio Set_Appserver del cliente
     public class AppServerClientTests : IDisposable
     {
-        private readonly string baseDir;
+        private readonly string direccionBase;
         private ServiceHost host;
 
         public AppServerClientTests()
         {
             TcpListener libre = new TcpListener(IPAddress.Loopback, 0);
             libre.Start();
-            baseDir = "net.tcp://127.0.0.1:" + ((IPEndPoint)libre.LocalEndpoint).Port + "/";
+            direccionBase = "net.tcp://127.0.0.1:" + ((IPEndPoint)libre.LocalEndpoint).Port + "/";
             libre.Stop();
-            host = AppServerStandIn.Abrir(baseDir + "KAcHmafuWCF");
+            host = AppServerStandIn.Abrir(direccionBase + "KAcHmafuWCF");
         }
 
         public void Dispose()
@@ -35,7 +35,7 @@ namespace AppServerBridge.Tests
         private AppServerClient Cliente()
         {
             AppServerClient cliente = new AppServerClient();
-            cliente.Set_Appserver(baseDir, "KAcHmafuWCF");
+            cliente.Set_Appserver(direccionBase, "KAcHmafuWCF");
             return cliente;
         }
 
@@ -51,7 +51,7 @@ namespace AppServerBridge.Tests
         private void Reiniciar()
         {
             host.Close();
-            host = AppServerStandIn.Abrir(baseDir + "KAcHmafuWCF");
+            host = AppServerStandIn.Abrir(direccionBase + "KAcHmafuWCF");
         }
 
         // Hace la escritura y tarda en responder la primera de ellas, más que el plazo del cliente
@@ -84,7 +84,7 @@ namespace AppServerBridge.Tests
         {
             host.Close();
             host = new ServiceHost(typeof(ServidorLento));
-            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(), baseDir + "KAcHmafuWCF");
+            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(), direccionBase + "KAcHmafuWCF");
             host.Open();
             ServidorLento.escrituras = 0;
             AppServerClient cliente = Ingresado();
@@ -105,9 +105,9 @@ namespace AppServerBridge.Tests
 
             //Dirección base con un segmento de ruta sin barra final
             host.Close();
-            host = AppServerStandIn.Abrir(baseDir + "Kactus/KAcHmafuWCF");
+            host = AppServerStandIn.Abrir(direccionBase + "Kactus/KAcHmafuWCF");
             AppServerClient cliente = new AppServerClient();
-            cliente.Set_Appserver(baseDir + "Kactus", "KAcHmafuWCF");
+            cliente.Set_Appserver(direccionBase + "Kactus", "KAcHmafuWCF");
             Assert.Equal(0, cliente.ProgramLogin(new object[] { "juan" }, out datos, out error));
             Assert.Equal(new object[] { "juan" }, (object[])datos);
         }

@@ -3,15 +3,15 @@ using System.ServiceModel;
 
 namespace KactusDiscovery
 {
-    // Crea el canal net.tcp hacia el servicio valueB publicado bajo la dirección base valueA
+    // Crea el canal net.tcp hacia el servicio publicado bajo la dirección base
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string direccion, string servicio)
         {
             //El contrato pide sesión (SessionMode.Required): NetTcpBinding la da
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(), new EndpointAddress(new Uri(new Uri(valueA.TrimEnd('/') + "/"), valueB)));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(), new EndpointAddress(new Uri(new Uri(direccion.TrimEnd('/') + "/"), servicio)));
             Channel = factory.CreateChannel();
         }
     }
