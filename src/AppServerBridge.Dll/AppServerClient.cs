@@ -412,8 +412,7 @@ namespace AppServerBridge
             {
                 //Hace el cast manual y llama al webservice
                 object[] data_in = (object[])pDataIN;
-                int retorno = com.GenerarRMT(data_in);
-                return retorno;
+                return com.GenerarRMT(data_in);
             }
             catch (System.ServiceModel.FaultException Fea) // errores en el Servidor (Parte lógica del programador)
             {
